@@ -1,0 +1,158 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Data;
+using Microsoft.SharePoint;
+using Microsoft.SharePoint.Administration;
+using Microsoft.SharePoint.WebControls;
+using System.Web.UI.WebControls.WebParts;
+
+using System.Net.Mail;
+
+
+namespace SiteProjects.My_Tasks
+{
+    public class My_TasksUserControl : UserControl
+    {
+        protected Label lblmessage;
+        protected GridView gvShowAllAssignTask;
+        SPUser user;
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            try
+            {
+                BindAllProjectTasks();
+            }
+            catch { }
+        }
+        protected void BindAllProjectTasks()
+        {
+            DataSet dsAssignedPTask = new DataSet();
+            DataTable dtAssignedPTask = new DataTable();
+            dsAssignedPTask = GetProjectDetail();
+            if (dsAssignedPTask.Tables[0].Rows.Count == 0)
+            {
+                lblmessage.Text = "There are no items to show in this view.";
+                lblmessage.Visible = true;
+            }
+            else
+            {
+                dtAssignedPTask = BindTasksTable(dsAssignedPTask);
+                if (dtAssignedPTask.Rows.Count == 0)
+                {
+                    lblmessage.Text = "There are no items to show in this view.";
+                    lblmessage.Visible = true;
+                }
+                gvShowAllAssignTask.DataSource = dtAssignedPTask;
+                gvShowAllAssignTask.DataBind();
+            }
+        }
+        protected DataTable BindTasksTable(DataSet dsAssignedTask)
+        {
+            DataTable dtTask = new DataTable();
+            dtTask.Columns.Add("TaskURL", typeof(string));
+            dtTask.Columns.Add("Project", typeof(string));
+            dtTask.Columns.Add("Title", typeof(string));
+            dtTask.Columns.Add("AssignedTo", typeof(string));
+            dtTask.Columns.Add("CreatedBy", typeof(string));
+
+            // Get the current site collection
+            SPSite currentSite = SPContext.Current.Site;
+            string projectsURL, customURL;
+            string tmpTitle = string.Empty;
+            string tmpProjectURL = string.Empty;
+            bool checkTask;
+            int counter = 0;
+
+            for (; counter < dsAssignedTask.Tables[0].Rows.Count; counter++)
+            {
+                string[] urlSplrated = currentSite.Url.Split('/');
+                tmpProjectURL = dsAssignedTask.Tables[0].Rows[counter]["ProjectTitle"].ToString();
+                tmpTitle = dsAssignedTask.Tables[0].Rows[counter]["ProjectRUrl"].ToString();
+                projectsURL = dsAssignedTask.Tables[0].Rows[counter]["ProjectUrl"].ToString();
+                customURL = tmpTitle + "//Lists/Tasks/DispForm.aspx?ID=";
+                using (SPSite currentSite2 = new SPSite(projectsURL))
+                {
+                    using (SPWeb web = currentSite2.OpenWeb())
+                    {
+                        checkTask = SiteProjects.Classes.SharepointManager.ListExists(web, "Tasks");
+                        if (checkTask == true)
+                        {
+                            SPList oTasks = web.Lists["Tasks"];
+                            SPListItemCollection oTasksColl;
+
+                            //caml query 
+                            SPQuery queryTasks = new SPQuery();
+                            queryTasks.Query = "<Where><Contains><FieldRef Name=\"AssignedTo\"/><Value Type=\"Integer\"><UserID Type=\"Integer\" /> </Value></Contains></Where>";
+
+                            oTasksColl = oTasks.GetItems(queryTasks);
+
+                            if (oTasksColl.Count > 0)
+                            {
+                                for (int i = 0; i < oTasksColl.Count; i++)
+                                {
+                                    SPListItem oTask = null;
+                                    oTask = oTasksColl[i];
+
+                                    DataRow drTask = dtTask.NewRow();
+
+                                    drTask["TaskURL"] = customURL + oTask["ID"].ToString();
+                                    drTask["Project"] = tmpProjectURL;
+                                    drTask["Title"] = oTask["Title"].ToString();
+                                    drTask["AssignedTo"] = oTask["Assigned To"].ToString();
+                                    SPFieldUserValue createByValue = new SPFieldUserValue(oTask.Web, oTask["Created By"] as string);
+                                    drTask["CreatedBy"] = createByValue.User.Name;
+                                    dtTask.Rows.Add(drTask);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            return dtTask;
+        }
+        protected void gvShowAllAssignTask_ItemDataBound(object sender, DataGridItemEventArgs e)
+        {
+
+        }
+
+        protected void gvShowAllAssignTask_PageIndexChanging(object sender, GridViewPageEventArgs e)
+        {
+            gvShowAllAssignTask.PageIndex = e.NewPageIndex;
+            gvShowAllAssignTask.DataBind();
+        }
+        protected DataSet GetProjectDetail()
+        {
+            user = SPContext.Current.Web.CurrentUser;
+            DataSet ds = new DataSet();
+            DataTable dtProjectDetail = new DataTable();
+            dtProjectDetail.Columns.Add("ProjectTitle", typeof(string));
+            dtProjectDetail.Columns.Add("ProjectRUrl", typeof(string));
+            dtProjectDetail.Columns.Add("ProjectUrl", typeof(string));
+            SPWebApplication webApp = SPContext.Current.Site.WebApplication;
+            SPSiteCollection siteCollections = webApp.Sites;
+            SPSecurity.RunWithElevatedPrivileges(delegate ()
+            {
+                foreach (SPSite site in siteCollections)
+                {
+                    foreach (SPWeb subSiteAll in site.AllWebs)
+                    {
+                        if (subSiteAll.DoesUserHavePermissions(user.LoginName, SPBasePermissions.ViewPages) && site.Url.IndexOf("/projects/") > 1)
+                        {
+                            DataRow dr = dtProjectDetail.NewRow();
+                            dr["ProjectTitle"] = subSiteAll.Title;
+                            dr["ProjectRUrl"] = subSiteAll.ServerRelativeUrl;
+                            dr["ProjectUrl"] = subSiteAll.Url;
+                            dtProjectDetail.Rows.Add(dr);
+                        }
+                        subSiteAll.Dispose();
+                    }
+                }
+
+            });
+            ds.Tables.Add(dtProjectDetail);
+            return ds;
+        }
+    }
+}
