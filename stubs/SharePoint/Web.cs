@@ -194,6 +194,7 @@ namespace Microsoft.SharePoint.Utilities
                     mail.Subject = subject;
                     mail.Body = fHtmlEncode ? HttpUtility.HtmlEncode(htmlBody) : htmlBody;
                     mail.IsBodyHtml = true;
+                    mail.BodyEncoding = Encoding.UTF8;
                     new SmtpClient().Send(mail);
                 }
                 return true;
