@@ -13,8 +13,8 @@
     <tr>
         <td></td>
         <td>
-            <asp:ImageButton ID="imbCreateProject" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Create Project" ValidationGroup="CreateProject" OnClick="imbCreateProject_Click" />
-            <asp:ImageButton ID="imbCancel" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Cancel" CausesValidation="false" OnClick="imbCancel_Click" />
+            <asp:ImageButton ID="imbCreateProject" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Create Project" ToolTip="Create Project" ValidationGroup="CreateProject" OnClientClick="return Page_ClientValidate('CreateProject');" OnClick="imbCreateProject_Click" />
+            <asp:ImageButton ID="imbCancel" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Cancel" ToolTip="Cancel" CausesValidation="false" OnClick="imbCancel_Click" />
         </td>
     </tr>
 </table>

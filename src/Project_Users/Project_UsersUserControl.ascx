@@ -35,8 +35,8 @@
         <tr>
             <td></td>
             <td>
-                <asp:ImageButton ID="imbSubmit" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Add" CausesValidation="false" OnClick="imbSubmit_Click" />
-                <asp:ImageButton ID="imbBack" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Back" CausesValidation="false" OnClick="imbBack_Click" />
+                <asp:ImageButton ID="imbSubmit" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Add" ToolTip="Add" CausesValidation="false" OnClick="imbSubmit_Click" />
+                <asp:ImageButton ID="imbBack" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Back" ToolTip="Back" CausesValidation="false" OnClick="imbBack_Click" />
             </td>
         </tr>
     </table>

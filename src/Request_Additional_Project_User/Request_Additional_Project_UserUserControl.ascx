@@ -27,8 +27,8 @@
     <tr>
         <td></td>
         <td>
-            <asp:ImageButton ID="imbSendMail" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Send Request" CausesValidation="false" OnClick="imbSendMail_Click" />
-            <asp:ImageButton ID="imbBackNew" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Back" CausesValidation="false" OnClick="imbBackNew_Click" />
+            <asp:ImageButton ID="imbSendMail" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Send Request" ToolTip="Send Request" CausesValidation="false" OnClick="imbSendMail_Click" />
+            <asp:ImageButton ID="imbBackNew" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Back" ToolTip="Back" CausesValidation="false" OnClick="imbBackNew_Click" />
         </td>
     </tr>
 </table>
@@ -45,8 +45,8 @@
     <tr>
         <td></td>
         <td>
-            <asp:ImageButton ID="imbRicSubmit" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Send Request" CausesValidation="false" OnClick="imbRicSubmit_Click" />
-            <asp:ImageButton ID="imbBack" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Back" CausesValidation="false" OnClick="imbBack_Click" />
+            <asp:ImageButton ID="imbRicSubmit" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Send Request" ToolTip="Send Request" CausesValidation="false" OnClick="imbRicSubmit_Click" />
+            <asp:ImageButton ID="imbBack" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Back" ToolTip="Back" CausesValidation="false" OnClick="imbBack_Click" />
         </td>
     </tr>
 </table>

@@ -12,8 +12,8 @@
     <tr>
         <td></td>
         <td>
-            <asp:ImageButton ID="imbSendProjectRequest" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Send Request" ValidationGroup="RequestProject" OnClick="imbSendProjectRequest_Click" />
-            <asp:ImageButton ID="imbCancel" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Cancel" CausesValidation="false" OnClick="imbCancel_Click" />
+            <asp:ImageButton ID="imbSendProjectRequest" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Send Request" ToolTip="Send Request" ValidationGroup="RequestProject" OnClientClick="return Page_ClientValidate('RequestProject');" OnClick="imbSendProjectRequest_Click" />
+            <asp:ImageButton ID="imbCancel" runat="server" ImageUrl="/_layouts/images/SiteProjects/button.gif" AlternateText="Cancel" ToolTip="Cancel" CausesValidation="false" OnClick="imbCancel_Click" />
         </td>
     </tr>
 </table>
