@@ -40,7 +40,7 @@ namespace SiteProjects.Tests
         public void Nobody_but_the_author_may_delete_the_project()
         {
             Browser bob = new Browser("bob");
-            StringAssert.Contains("id=\"DeleteProject_ctl00_imgDeleteProject\" class=\"aspNetDisabled\"", bob.Get("/projects/hydra/default.aspx").Html);
+            StringAssert.IsMatch("id=\"DeleteProject_ctl00_imgDeleteProject\"[^>]* class=\"aspNetDisabled\"", bob.Get("/projects/hydra/default.aspx").Html);
             Page page = bob.Get("/projects/hydra/_layouts/DeleteProject/deleteProject.aspx");
             Assert.AreEqual(Browser.Site + "/projects/hydra", page.Location);
             bob.Post(page, "btnDel");
