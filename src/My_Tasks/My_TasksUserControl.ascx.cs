@@ -24,7 +24,11 @@ namespace SiteProjects.My_Tasks
             {
                 BindAllProjectTasks();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                lblmessage.Text = ex.Message;
+                lblmessage.Visible = true;
+            }
         }
         protected void BindAllProjectTasks()
         {
@@ -84,7 +88,7 @@ namespace SiteProjects.My_Tasks
 
                             //caml query 
                             SPQuery queryTasks = new SPQuery();
-                            queryTasks.Query = "<Where><Contains><FieldRef Name=\"AssignedTo\"/><Value Type=\"Integer\"><UserID Type=\"Integer\" /> </Value></Contains></Where>";
+                            queryTasks.Query = "<Where><Eq><FieldRef Name=\"AssignedTo\"/><Value Type=\"Integer\"><UserID Type=\"Integer\" /> </Value></Eq></Where>";
 
                             oTasksColl = oTasks.GetItems(queryTasks);
 
@@ -148,6 +152,7 @@ namespace SiteProjects.My_Tasks
                         }
                         subSiteAll.Dispose();
                     }
+                    site.Dispose();
                 }
 
             });
