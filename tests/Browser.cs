@@ -118,11 +118,11 @@ namespace SiteProjects.Tests
         static readonly string dir = Environment.GetEnvironmentVariable("MAIL_DIR")
             ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "mail");
 
-        /// <summary>The mails with this subject, waiting up to 15 seconds for the number expected.</summary>
+        /// <summary>The mails with this subject, waiting up to 15 seconds for the number expected (none: no wait).</summary>
         public static List<Mail> WithSubject(string subject, int expected = 1)
         {
             List<Mail> found = new List<Mail>();
-            for (int i = 0; i < 30 && found.Count < expected; i++)
+            for (int i = 0; i == 0 || (i < 30 && found.Count < expected); i++)
             {
                 if (i > 0) Thread.Sleep(500);
                 found = Directory.GetFiles(Path.Combine(dir, "new")).Select(f => Parse(File.ReadAllText(f))).Where(m => m.Subject == subject).ToList();

@@ -31,6 +31,29 @@ namespace SiteProjects.Tests
         }
 
         [Test]
+        public void A_failed_add_is_shown_and_sends_no_welcome_mail()
+        {
+            Browser bob = new Browser("bob");
+            Page adding = bob.Post(bob.Get("/projects/cygnus/_layouts/ProjectUsers/Project_Users.aspx"), "UserControlProjectUsers$hlkAddLink");
+            Page failed = bob.Post(adding, "UserControlProjectUsers$imbSubmit", new Dictionary<string, string>
+            {
+                { "UserControlProjectUsers$myPeoplePicker", "frank" },
+                { "UserControlProjectUsers$ddlProjectGroup", "cygnus Visitors" },
+                { "UserControlProjectUsers$chkIsMail", "on" },
+            });
+            StringAssert.Contains("Group cannot be found.", failed.Html);
+            CollectionAssert.IsEmpty(Mail.WithSubject("Welcome to the SharePoint group:cygnus Visitors for project site:cygnus.", 0));
+        }
+
+        [Test]
+        public void A_forms_user_sees_the_project_users()
+        {
+            Page page = new Browser("grace").Get("/projects/apollo/_layouts/ProjectUsers/Project_Users.aspx");
+            Assert.AreEqual(200, page.Status);
+            StringAssert.Contains(">Grace Green</a>", page.Html);
+        }
+
+        [Test]
         public void A_member_who_is_not_an_owner_cannot_add_people()
         {
             Page page = new Browser("bob").Get("/projects/apollo/default.aspx");

@@ -9,8 +9,8 @@
         return true;
     }
 </script>
+<asp:Label ID="lblMessage" runat="server" Visible="false" />
 <asp:Panel ID="pnlShowProjectUsers" runat="server">
-    <asp:Label ID="lblMessage" runat="server" Visible="false" />
     <asp:GridView ID="gvShowProjectUsers" runat="server" AutoGenerateColumns="false" AllowPaging="true" PageSize="10"
         OnRowDataBound="gvShowProjectUsers_RowDataBound" OnPageIndexChanging="gvShowProjectUsers_PageIndexChanging">
         <Columns>

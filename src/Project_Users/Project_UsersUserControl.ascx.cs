@@ -189,7 +189,8 @@ namespace SiteProjects.Project_Users
             userGroupName = arrgroupName[1];
             userGroupName = userGroupName.Trim(']');
             pickerLogin = GetPickerUserLogin();
-            AddUserToAGroup(pickerLogin,userGroupValue);
+            if (!AddUserToAGroup(pickerLogin,userGroupValue))
+                return;
 
             if (chkIsMail.Checked)
             {
@@ -292,8 +293,9 @@ namespace SiteProjects.Project_Users
             }
             return pickerUserLoginName;
         }
-        protected void AddUserToAGroup(string[] pickerUserLoginName, string userGroupName)
+        protected bool AddUserToAGroup(string[] pickerUserLoginName, string userGroupName)
         {
+            bool added = false;
             SPSecurity.RunWithElevatedPrivileges(delegate
             {
                 using (SPSite siteCollection = new SPSite(oWeb.Site.Url))
@@ -314,9 +316,13 @@ namespace SiteProjects.Project_Users
                                         group.AddUser(user);
                                 }
                             }
+                            added = true;
                         }
                         catch (Exception e)
                         {
+                            lblMessage.Visible = true;
+                            lblMessage.Text = e.Message;
+                            lblMessage.ForeColor = Color.Red;
                         }
                         finally
                         {
@@ -325,6 +331,7 @@ namespace SiteProjects.Project_Users
                     }
                 }
             });
+            return added;
         }
         protected string CreateGroupUrl(string group)
         {
@@ -413,7 +420,7 @@ namespace SiteProjects.Project_Users
             {
                 tmpLDAPName = accountNmae.Split('\\');
                 domain = tmpLDAPName[0];
-                accountNmae = tmpLDAPName[1];
+                accountNmae = tmpLDAPName[tmpLDAPName.Length - 1];
             }
 
             SPGroup oGroupOwner = oWeb.Groups[tmpaccountName];

@@ -36,7 +36,11 @@ namespace Microsoft.SharePoint
                 loaded = true;
                 XElement seed = XElement.Load(Path.Combine(HttpRuntime.AppDomainAppPath, "App_Data", "farm.xml"));
                 foreach (XElement u in seed.Elements("User"))
-                    Users.Add(new SPUser { ID = Users.Count + 1, LoginName = "i:0#.w|" + (string)u.Attribute("Login"), Name = (string)u.Attribute("Name"), Email = (string)u.Attribute("Email") });
+                {
+                    // A Windows user is seeded as "domain\account", a forms user as "provider|account".
+                    string login = (string)u.Attribute("Login");
+                    Users.Add(new SPUser { ID = Users.Count + 1, LoginName = (login.Contains("|") ? "i:0#.f|" : "i:0#.w|") + login, Name = (string)u.Attribute("Name"), Email = (string)u.Attribute("Email") });
+                }
                 foreach (XElement s in seed.Elements("Site"))
                     WebApplication.Sites.Load(s);
                 Microsoft.SharePoint.Data.TdsListener.Start();

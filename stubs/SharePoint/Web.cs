@@ -16,7 +16,8 @@ namespace Microsoft.SharePoint.ApplicationRuntime
 {
     /// <summary>
     /// Signs the user in from HTTP Basic authentication (the account, no password check; 401 without it) as
-    /// the claims identity "0#.w|contoso\account", and runs "/projects/name/path" as "/path" in the context
+    /// the seeded user's claims identity ("0#.w|contoso\account", a forms user's "0#.f|sqlmember|account"),
+    /// an unknown account as "0#.w|contoso\account", and runs "/projects/name/path" as "/path" in the context
     /// of that site collection; a project site's home page is the host's ProjectSite.aspx.
     /// </summary>
     public class SPRequestModule : IHttpModule
@@ -47,9 +48,11 @@ namespace Microsoft.SharePoint.ApplicationRuntime
                 context.ApplicationInstance.CompleteRequest();
                 return;
             }
-            context.User = new GenericPrincipal(new GenericIdentity("0#.w|contoso\\" + account.ToLowerInvariant(), "Basic"), new string[0]);
-
             SPFarm.EnsureLoaded();
+            SPUser seeded = SPFarm.FindUser(account);
+            string identity = seeded != null ? seeded.LoginName.Substring(2) : "0#.w|contoso\\" + account.ToLowerInvariant();
+            context.User = new GenericPrincipal(new GenericIdentity(identity, "Basic"), new string[0]);
+
             string path = context.Request.Path;
             SPSite site = SPFarm.WebApplication.Sites.Find(path);
             context.Items[typeof(SPContext)] = new SPContext(site);
