@@ -10,14 +10,12 @@ namespace SiteProjects.Classes
         public string GetADUsers(string userAD)
         {
             string AD_Root = "LDAP://sharepoint.com";
-            DirectoryEntry rootEntry = new DirectoryEntry(AD_Root);
-
-            
-
-                DirectorySearcher searcher = new DirectorySearcher(rootEntry);
+            using (DirectoryEntry rootEntry = new DirectoryEntry(AD_Root))
+            using (DirectorySearcher searcher = new DirectorySearcher(rootEntry))
+            {
                 string escapedUser = (userAD ?? string.Empty).Replace("\\", "\\5c").Replace("*", "\\2a").Replace("(", "\\28").Replace(")", "\\29").Replace("\0", "\\00");
                 searcher.Filter = "(&(objectClass=user)(CN=" + escapedUser + "))";
-                SearchResultCollection results = searcher.FindAll();
+                using (SearchResultCollection results = searcher.FindAll())
                     foreach (SearchResult s in results)
                     {
                         try
@@ -35,7 +33,7 @@ namespace SiteProjects.Classes
                         {                        
                         }
                     }
-            
+            }
             return this.username;
         }
     }

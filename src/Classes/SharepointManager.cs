@@ -42,8 +42,7 @@ namespace SiteProjects.Classes
                 SPWeb oWebsite = GetCurrentWeb();
              
               result = oWebsite.Lists[listName];
-              
-              oWebsite.Close();
+              // The web stays open for the list's callers; the context site closes it with the request.
             }
             catch { }
 
@@ -56,8 +55,11 @@ namespace SiteProjects.Classes
             bool result =false;
             SPList list = GetList(listName);
 
-            if (list.Fields.GetField(field.InternalName) == null)
+            if (list != null && list.Fields.GetField(field.InternalName) == null)
+            {
                 list.Fields.Add(field);
+                result = true;
+            }
 
             return result;
            
@@ -81,28 +83,29 @@ namespace SiteProjects.Classes
 
         public static void AddCalendarEvent(string title, DateTime start, DateTime end, string description,string location)
         {
-            SPSite oSite = new SPSite("http://localhost:48/");
-            SPWeb oWeb = oSite.OpenWeb();
-            oWeb.AllowUnsafeUpdates = true;
-            SPList oList = oWeb.Lists["Calendar"];
-            SPListItem oListItem = null;
+            using (SPSite oSite = new SPSite("http://localhost:48/"))
+            using (SPWeb oWeb = oSite.OpenWeb())
+            {
+                oWeb.AllowUnsafeUpdates = true;
+                SPList oList = oWeb.Lists["Calendar"];
+                SPListItem oListItem = null;
 
-            oListItem = oList.Items.Add();
-            oListItem["Location"] = "Location A";
-            oListItem["Start Time"] = DateTime.Now;
-            oListItem["End Time"] = DateTime.Now.AddDays(2);
-            oListItem["Description"] = "Task description goes here";
-            oListItem["Title"] = title;
+                oListItem = oList.Items.Add();
+                oListItem["Location"] = location;
+                oListItem["Start Time"] = start;
+                oListItem["End Time"] = end;
+                oListItem["Description"] = description;
+                oListItem["Title"] = title;
             
 
-            SPUser user = oWeb.SiteUsers.GetByID(oWeb.CurrentUser.ID);
-            if(user != null)
-                oListItem["Assigned To"] = user.ID;
+                SPUser user = oWeb.SiteUsers.GetByID(oWeb.CurrentUser.ID);
+                if(user != null)
+                    oListItem["Assigned To"] = user.ID;
 
-            oListItem.SystemUpdate();
+                oListItem.SystemUpdate();
 
-            oWeb.Close();
-
+                oWeb.Close();
+            }
         }
 
         public static bool ListExists(SPWeb web, string listName)
@@ -112,7 +115,7 @@ namespace SiteProjects.Classes
 
         public static bool WebExists(SPSite site, string webName)
         {
-            return site.AllWebs.Cast<SPWeb>().Any(web => string.Equals(web.Name, webName));
+            return site.AllWebs.Cast<SPWeb>().Any(web => { using (web) return string.Equals(web.Name, webName); });
         }
 
     }

@@ -21,9 +21,15 @@ namespace SiteProjects.Classes
             paramStatus.Direction = ParameterDirection.Output;
             command.Parameters.Add(paramStatus);
             command.CommandType = CommandType.StoredProcedure;
-            connection.Open();
-            command.ExecuteNonQuery();
-            connection.Close();
+            try
+            {
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                connection.Close();
+            }
 
             int result = Convert.ToInt32(paramStatus.Value.ToString());
             
@@ -43,9 +49,15 @@ namespace SiteProjects.Classes
             paramStatus.Direction = ParameterDirection.Output;
             command.Parameters.Add(paramStatus);
             command.CommandType = CommandType.StoredProcedure;
-            connection.Open();
-            command.ExecuteNonQuery();
-            connection.Close();
+            try
+            {
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                connection.Close();
+            }
 
             int result = Convert.ToInt32(paramStatus.Value.ToString());
 

@@ -25,11 +25,17 @@ namespace SiteProjects.Classes
             command.Parameters.AddWithValue("@UserName", UserID.ToString());            
 
             command.CommandType = CommandType.StoredProcedure;
-            connection.Open();
-            da = new SqlDataAdapter();
-            da.SelectCommand = command;
-            da.Fill(ds);            
-            connection.Close();
+            try
+            {
+                connection.Open();
+                da = new SqlDataAdapter();
+                da.SelectCommand = command;
+                da.Fill(ds);
+            }
+            finally
+            {
+                connection.Close();
+            }
 
           
             return ds;

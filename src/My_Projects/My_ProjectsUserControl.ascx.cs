@@ -105,6 +105,7 @@ namespace SiteProjects.My_Projects
                         // one open at a time.
                         projectWeb.Dispose();
                     }
+                    projectSite.Dispose();
                 }
             });
 
