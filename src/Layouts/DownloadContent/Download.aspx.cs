@@ -163,6 +163,7 @@ namespace SiteProjects.Layouts.DownloadContent
 
                 Response.Flush();
                 Response.Clear();
+                Response.End();
             }
         }
 
