@@ -397,10 +397,8 @@ namespace SiteProjects.Request_Additional_Project_User
         protected void imbBackNew_Click(object sender, ImageClickEventArgs e)
         {
             AddRequest();
-            // Set to a space, not empty, so a later send passes the non-empty check with blank
-            // fields.
-            txtEmail.Text = " ";
-            txtusername.Text = " ";
+            txtEmail.Text = "";
+            txtusername.Text = "";
         }
 
         protected void rdoRicUser_CheckedChanged(object sender, EventArgs e)
