@@ -1,6 +1,6 @@
 // Stand-in for SharePoint lists and document libraries (Microsoft.SharePoint): items with fields found by
 // display or internal name, user fields held as "ID;#Name", files and folders held in memory, and the part
-// of CAML that SiteProjects sends (Where, Eq, Contains, FieldRef, Value, UserID).
+// of CAML that SiteProjects sends (Where, Eq, FieldRef, Value, UserID).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -91,24 +91,18 @@ namespace Microsoft.SharePoint
         }
 
         /// <summary>
-        /// Eq or Contains of a field and a value, UserID standing for the current user's ID. A user field holds
-        /// "ID;#Name" pairs and is compared as a lookup: by its IDs for Eq on an Integer value, else by its names.
+        /// Eq of a field and a value, UserID standing for the current user's ID. A user field holds "ID;#Name"
+        /// pairs and is compared by its IDs, as SharePoint compares a lookup with an Integer value.
         /// </summary>
         static bool Matches(XElement condition, SPListItem item)
         {
-            string op = condition.Name.LocalName;
-            if (op != "Eq" && op != "Contains") throw new SPException("Unsupported CAML element " + op + ".");
+            if (condition.Name.LocalName != "Eq") throw new SPException("Unsupported CAML element " + condition.Name.LocalName + ".");
             string field = (string)condition.Element("FieldRef").Attribute("Name");
             XElement value = condition.Element("Value");
             string wanted = value.Element("UserID") != null ? SPFarm.CurrentUser.ID.ToString() : value.Value;
             string text = Convert.ToString(item[field]) ?? "";
-            IEnumerable<string> compared = new[] { text };
-            if (SPListItem.UserFields.Contains(field))
-            {
-                int part = op == "Eq" && (string)value.Attribute("Type") == "Integer" ? 0 : 1;
-                compared = text.Split(new[] { ";#" }, StringSplitOptions.None).Where((p, i) => i % 2 == part);
-            }
-            return compared.Any(t => op == "Eq" ? t == wanted : t.Contains(wanted));
+            if (!SPListItem.UserFields.Contains(field)) return text == wanted;
+            return text.Split(new[] { ";#" }, StringSplitOptions.None).Where((p, i) => i % 2 == 0).Contains(wanted);
         }
     }
 
