@@ -9,7 +9,7 @@ namespace SiteProjects.Request_Project
 {
 
     /// <summary>
-    /// This is class for RequestProjectUserControl User Control used to mananage all fuctionality.
+    /// This is class for Request_ProjectUserControl User Control used to manage all functionality.
     /// </summary>
     public class Request_ProjectUserControl : System.Web.UI.UserControl
     {
