@@ -44,9 +44,9 @@ namespace SiteProjects.Delete_Project
         private bool isAuthor()
         {
             SPSite currentSite = SPContext.Current.Site;
-            bool chkstr = false;
+            bool result = false;
 
-            string postAuthor = string.Empty;
+            string author = string.Empty;
             string currentUser = string.Empty;
             try
             {
@@ -54,21 +54,21 @@ namespace SiteProjects.Delete_Project
                 {
                     using (SPWeb currentWeb = siteCollection.OpenWeb())
                     {
-                        postAuthor = currentWeb.Author.ToString();
-                        postAuthor = postAuthor.Replace("i:0#.w|", "");
-                        postAuthor = postAuthor.Replace("i:0#.f|sqlmember|", "");
+                        author = currentWeb.Author.ToString();
+                        author = author.Replace("i:0#.w|", "");
+                        author = author.Replace("i:0#.f|sqlmember|", "");
 
                         currentUser = currentWeb.CurrentUser.ToString();
                         currentUser = currentUser.Replace("i:0#.w|", "");
                         currentUser = currentUser.Replace("i:0#.f|sqlmember|", "");
 
-                        if (postAuthor == currentUser) chkstr = true;
+                        if (author == currentUser) result = true;
 
                     }
                 }
             }
             catch { }
-            return chkstr;
+            return result;
         }
 
     }

@@ -40,12 +40,12 @@ namespace SiteProjects.Layouts.DeleteProject
         {
             try
             {
-                string str = string.Empty;
+                string downloadUrl = string.Empty;
                 SPSite site = SPContext.Current.Site;
 
                 // Registered once per page under the key "CallWindow"; a second registration with
                 // the same type and key is ignored.
-                string k = @"function openCenteredWindow(url) {
+                string script = @"function openCenteredWindow(url) {
                        var width = 10;
                        var height = 10;
                        var left = parseInt((screen.availWidth/2) -100);
@@ -53,13 +53,13 @@ namespace SiteProjects.Layouts.DeleteProject
                        var windowFeatures = 'width=' + width + ',height=' + height + ',status,resizable,left=' + left + ',top=' + top + 'screenX=' + left + ',screenY=' + top;
                        myWindow = window.open(url, 'subWind', windowFeatures);
                        }";
-                Page.ClientScript.RegisterClientScriptBlock(Page.GetType(), "CallWindow", k, true);
+                Page.ClientScript.RegisterClientScriptBlock(Page.GetType(), "CallWindow", script, true);
 
                 siteName.Text = site.Url;
                 // The download page is reached through the current site's URL, so the download
                 // runs in that site's context.
-                str = site.Url + "/_layouts/DownloadContent/Download.aspx";
-                btnDownloadcontent.Attributes.Add("onClick", "javascript:openCenteredWindow('" + str + "')");
+                downloadUrl = site.Url + "/_layouts/DownloadContent/Download.aspx";
+                btnDownloadcontent.Attributes.Add("onClick", "javascript:openCenteredWindow('" + downloadUrl + "')");
             }
             catch (Exception ex)
             {
@@ -79,7 +79,7 @@ namespace SiteProjects.Layouts.DeleteProject
             SPSite site = SPContext.Current.Site;
             bool flag = false;
             string strAuthor = string.Empty;
-            string strCurrenUser = string.Empty;
+            string strCurrentUser = string.Empty;
             try
             {
                
@@ -98,11 +98,11 @@ namespace SiteProjects.Layouts.DeleteProject
                         strAuthor = strAuthor.Replace("i:0#.f|sqlmember|", "");
 
 
-                        strCurrenUser = web.CurrentUser.ToString();
-                        strCurrenUser = strCurrenUser.Replace("i:0#.w|", "");
-                        strCurrenUser = strCurrenUser.Replace("i:0#.f|sqlmember|", "");
+                        strCurrentUser = web.CurrentUser.ToString();
+                        strCurrentUser = strCurrentUser.Replace("i:0#.w|", "");
+                        strCurrentUser = strCurrentUser.Replace("i:0#.f|sqlmember|", "");
 
-                        if (strAuthor == strCurrenUser)
+                        if (strAuthor == strCurrentUser)
                             flag = true;
 
                     }
