@@ -40,7 +40,7 @@ namespace SiteProjects.Create_Project
             try
             {
                 string userName = string.Empty;
-                string mail = string.Empty;                               
+                string displayName = string.Empty;                               
                 string title = string.Empty;
                 string physicalPath = string.Empty;
                 string TemplateName = string.Empty;
@@ -59,7 +59,6 @@ namespace SiteProjects.Create_Project
                 
                 string url = "/projects/" + titlePath;
                 string accountName = string.Empty;
-                string spGroup = this.Context.User.Identity.Name;
 
                 SPSite site = SPContext.Current.Site;
                 webSite = SPContext.Current.Web;
@@ -67,24 +66,21 @@ namespace SiteProjects.Create_Project
                 SPWeb contextWeb = Microsoft.SharePoint.WebControls.SPControl.GetContextWeb(Context);
                 SPUser contextUser = contextWeb.CurrentUser;
 
-                mail = contextUser.Name;
+                displayName = contextUser.Name;
                 urlPage = webSite.Url;
 
                 userName = Context.User.Identity.Name;
-                accountName = contextUser.LoginName;
                                 
                     
                     accountName = userName;
 
-                    if (userName.ToString().Contains("f|sqlmember|") == true)
+                    if (userName.Contains("f|sqlmember|"))
                     {
-                        string ss = userName.ToString().Substring(userName.ToString().LastIndexOf('|'));
-
-                        userName = ss.Trim(new char[] { '|' }).Trim().ToString();
+                        userName = userName.Substring(userName.LastIndexOf('|')).Trim(new char[] { '|' }).Trim();
                     }
                     else
                     {
-                        if(userName.ToString().Contains("0#.w|"))
+                        if(userName.Contains("0#.w|"))
                         {
                             accountName = "i:" + userName;
                             userName = userName.Replace("0#.w|", "");
@@ -94,9 +90,9 @@ namespace SiteProjects.Create_Project
                             userName = userName.Replace("i:0#.w|", "");
                         }
                     }
-                    int stringLength = userName.IndexOf("\\");
-                    if (stringLength > 0)
-                        userName = userName.Substring((stringLength + 1));
+                    int slashIndex = userName.IndexOf("\\");
+                    if (slashIndex > 0)
+                        userName = userName.Substring(slashIndex + 1);
                 
 
 
@@ -116,13 +112,13 @@ namespace SiteProjects.Create_Project
                    
                         SPSecurity.RunWithElevatedPrivileges(delegate()
                         {
-                            using (SPSite oSPSite = webApp.Sites.Add("/projects/" + title, txtCreateProjectName.Text, txtDescription.Text, (1033), null, userName, userName, null))
+                            using (SPSite oSPSite = webApp.Sites.Add("/projects/" + title, txtCreateProjectName.Text, txtDescription.Text, 1033, null, userName, userName, null))
                             {                                
                                 SPWeb rootWeb = oSPSite.RootWeb;
                                 rootWeb.Created = DateTime.UtcNow.ToLocalTime();
 
-                                SPDocumentLibrary wtImagesSolutionGallery = (SPDocumentLibrary)oSPSite.GetCatalog(SPListTemplateType.SolutionCatalog);
-                                SPFile solution = wtImagesSolutionGallery.RootFolder.Files.Add(TemplateName, System.IO.File.ReadAllBytes(physicalPath));
+                                SPDocumentLibrary solutionGallery = (SPDocumentLibrary)oSPSite.GetCatalog(SPListTemplateType.SolutionCatalog);
+                                SPFile solution = solutionGallery.RootFolder.Files.Add(TemplateName, System.IO.File.ReadAllBytes(physicalPath));
                                 SPUserSolution userSolution = oSPSite.Solutions.Add(solution.Item.ID);
 
                                 Guid solutionId = userSolution.SolutionId;
@@ -136,9 +132,9 @@ namespace SiteProjects.Create_Project
                                                                                         && f.Scope == SPFeatureScope.Site
                                                                                        select f;
 
-                                foreach (SPFeatureDefinition featureDefintion in featuresForSolution)
+                                foreach (SPFeatureDefinition featureDefinition in featuresForSolution)
                                 {
-                                    oSPSite.Features.Add(featureDefintion.Id, false, SPFeatureDefinitionScope.Site);
+                                    oSPSite.Features.Add(featureDefinition.Id, false, SPFeatureDefinitionScope.Site);
                                 }
                                 
                                 SPWebTemplateCollection templates = oSPSite.RootWeb.GetAvailableWebTemplates(1033);
@@ -158,7 +154,7 @@ namespace SiteProjects.Create_Project
                         string MailDescription = "Your Project site is created successfully the url is:   ";
                         MailDescription = MailDescription + urlPage + url;
 
-                        bool isSuccessMail = SendMail(mail);
+                        bool isSuccessMail = SendMail(displayName);
 
                         string Siteurl = SPContext.Current.Site.Url + url + "/default.aspx";
 
@@ -190,10 +186,10 @@ namespace SiteProjects.Create_Project
 
         public bool SiteExists()
         {
-            string Siteswss = txtCreateProjectName.Text.ToLower().Trim();
-            Siteswss = Siteswss.Replace(" ", "_");
+            string title = txtCreateProjectName.Text.ToLower().Trim();
+            title = title.Replace(" ", "_");
             bool IsExist = false;
-            string site = "projects/" + Siteswss;
+            string site = "projects/" + title;
 
             try
             {
@@ -221,7 +217,7 @@ namespace SiteProjects.Create_Project
         public bool SendMail(string userName)
         {
             bool IsSuccess = false;
-            string subjectEmail = "Project -" + txtCreateProjectName.Text.ToString() + " Created Successfully";
+            string subjectEmail = "Project -" + txtCreateProjectName.Text + " Created Successfully";
             string Description = string.Empty;
             string mailBody = string.Empty;
             string path = Server.MapPath("~/_layouts/CreateProject/CreateProjectMail.htm");
@@ -237,7 +233,7 @@ namespace SiteProjects.Create_Project
                         sr.Dispose();
                         Description = Description.Replace("@@@@user", HttpUtility.HtmlEncode(userName.Trim()));
                         Description = Description.Replace("@@@@email", HttpUtility.HtmlEncode(CurrentUserEmail.Trim()));
-                        Description = Description.Replace("@@@@projectName", HttpUtility.HtmlEncode(txtCreateProjectName.Text.ToString()));
+                        Description = Description.Replace("@@@@projectName", HttpUtility.HtmlEncode(txtCreateProjectName.Text));
                     }
                     mailBody = Description;                    
                     try
