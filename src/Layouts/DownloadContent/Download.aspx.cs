@@ -17,7 +17,7 @@ namespace SiteProjects.Layouts.DownloadContent
         protected void Page_Load(object sender, EventArgs e)
         {
             
-            string userEmail;
+            string authorLogin;
            
             try
             {
@@ -30,7 +30,7 @@ namespace SiteProjects.Layouts.DownloadContent
                             using (SPWeb webSite = osite.OpenWeb())
                             {
                                 webSite.AllowUnsafeUpdates = true;
-                                string username = webSite.CurrentUser.LoginName.ToString();
+                                string username = webSite.CurrentUser.LoginName;
 
                                 for (int p = 0; p < SPContext.Current.Web.Lists.Count; p++)
                                 {
@@ -41,18 +41,18 @@ namespace SiteProjects.Layouts.DownloadContent
                                         foreach (SPListItem item in library.Items)
                                         {
                                             SPFile file = item.File;
-                                            userEmail = file.Author.LoginName;
-                                            if (username == userEmail)
+                                            authorLogin = file.Author.LoginName;
+                                            if (username == authorLogin)
                                             {
                                                 if (checkoutStatus == 0)
                                                 {
                                                     if (item.IsFolder())
                                                     {
-                                                        AddFolder(builder, item.Folder, library.Title.ToString());
+                                                        AddFolder(builder, item.Folder, library.Title);
                                                     }
                                                     else
                                                     {
-                                                        AddFile(builder, item.File, library.Title.ToString());
+                                                        AddFile(builder, item.File, library.Title);
                                                     }                                                    
                                                     
                                                 }
@@ -95,7 +95,7 @@ namespace SiteProjects.Layouts.DownloadContent
                 msg = msg.Replace("'","");
                 StringBuilder sb = new StringBuilder();
                 sb.Append("<script language='javascript'>");
-                sb.Append("alert('" + msg.ToString() + "');");
+                sb.Append("alert('" + msg + "');");
                 sb.Append("window.close();");
                 sb.Append("</script>");
                 Page.ClientScript.RegisterClientScriptBlock(GetType(), "MyScript", sb.ToString());                
@@ -112,10 +112,10 @@ namespace SiteProjects.Layouts.DownloadContent
                 }
                 else
                 {
-                    using (Stream str = file.OpenBinaryStream())
+                    using (Stream fileStream = file.OpenBinaryStream())
                     {
-                        builder.Add(folder + "\\" + file.Name, str);
-                        str.Close();
+                        builder.Add(folder + "\\" + file.Name, fileStream);
+                        fileStream.Close();
                     }
                 }
             }
