@@ -32,9 +32,7 @@ namespace SiteProjects.My_Tasks
         }
         protected void BindAllProjectTasks()
         {
-            DataSet dsAssignedPTask = new DataSet();
-            DataTable dtAssignedPTask = new DataTable();
-            dsAssignedPTask = GetProjectDetail();
+            DataSet dsAssignedPTask = GetProjectDetail();
             if (dsAssignedPTask.Tables[0].Rows.Count == 0)
             {
                 lblmessage.Text = "There are no items to show in this view.";
@@ -42,7 +40,7 @@ namespace SiteProjects.My_Tasks
             }
             else
             {
-                dtAssignedPTask = BindTasksTable(dsAssignedPTask);
+                DataTable dtAssignedPTask = BindTasksTable(dsAssignedPTask);
                 if (dtAssignedPTask.Rows.Count == 0)
                 {
                     lblmessage.Text = "There are no items to show in this view.";
@@ -61,27 +59,24 @@ namespace SiteProjects.My_Tasks
             dtTask.Columns.Add("AssignedTo", typeof(string));
             dtTask.Columns.Add("CreatedBy", typeof(string));
 
-            // Get the current site collection
-            SPSite currentSite = SPContext.Current.Site;
             string projectsURL, customURL;
-            string tmpTitle = string.Empty;
-            string tmpProjectURL = string.Empty;
+            string projectRelativeUrl = string.Empty;
+            string projectTitle = string.Empty;
             bool checkTask;
             int counter = 0;
 
             for (; counter < dsAssignedTask.Tables[0].Rows.Count; counter++)
             {
-                string[] urlSplrated = currentSite.Url.Split('/');
-                tmpProjectURL = dsAssignedTask.Tables[0].Rows[counter]["ProjectTitle"].ToString();
-                tmpTitle = dsAssignedTask.Tables[0].Rows[counter]["ProjectRUrl"].ToString();
+                projectTitle = dsAssignedTask.Tables[0].Rows[counter]["ProjectTitle"].ToString();
+                projectRelativeUrl = dsAssignedTask.Tables[0].Rows[counter]["ProjectRUrl"].ToString();
                 projectsURL = dsAssignedTask.Tables[0].Rows[counter]["ProjectUrl"].ToString();
-                customURL = tmpTitle + "//Lists/Tasks/DispForm.aspx?ID=";
-                using (SPSite currentSite2 = new SPSite(projectsURL))
+                customURL = projectRelativeUrl + "//Lists/Tasks/DispForm.aspx?ID=";
+                using (SPSite projectSite = new SPSite(projectsURL))
                 {
-                    using (SPWeb web = currentSite2.OpenWeb())
+                    using (SPWeb web = projectSite.OpenWeb())
                     {
                         checkTask = SiteProjects.Classes.SharepointManager.ListExists(web, "Tasks");
-                        if (checkTask == true)
+                        if (checkTask)
                         {
                             SPList oTasks = web.Lists["Tasks"];
                             SPListItemCollection oTasksColl;
@@ -96,17 +91,16 @@ namespace SiteProjects.My_Tasks
                             {
                                 for (int i = 0; i < oTasksColl.Count; i++)
                                 {
-                                    SPListItem oTask = null;
-                                    oTask = oTasksColl[i];
+                                    SPListItem oTask = oTasksColl[i];
 
                                     DataRow drTask = dtTask.NewRow();
 
                                     drTask["TaskURL"] = customURL + oTask["ID"].ToString();
-                                    drTask["Project"] = tmpProjectURL;
+                                    drTask["Project"] = projectTitle;
                                     drTask["Title"] = oTask["Title"].ToString();
                                     drTask["AssignedTo"] = oTask["Assigned To"].ToString();
-                                    SPFieldUserValue createByValue = new SPFieldUserValue(oTask.Web, oTask["Created By"] as string);
-                                    drTask["CreatedBy"] = createByValue.User.Name;
+                                    SPFieldUserValue createdByValue = new SPFieldUserValue(oTask.Web, oTask["Created By"] as string);
+                                    drTask["CreatedBy"] = createdByValue.User.Name;
                                     dtTask.Rows.Add(drTask);
                                 }
                             }
@@ -140,17 +134,17 @@ namespace SiteProjects.My_Tasks
             {
                 foreach (SPSite site in siteCollections)
                 {
-                    foreach (SPWeb subSiteAll in site.AllWebs)
+                    foreach (SPWeb projectWeb in site.AllWebs)
                     {
-                        if (subSiteAll.DoesUserHavePermissions(user.LoginName, SPBasePermissions.ViewPages) && site.Url.IndexOf("/projects/") > 1)
+                        if (projectWeb.DoesUserHavePermissions(user.LoginName, SPBasePermissions.ViewPages) && site.Url.IndexOf("/projects/") > 1)
                         {
                             DataRow dr = dtProjectDetail.NewRow();
-                            dr["ProjectTitle"] = subSiteAll.Title;
-                            dr["ProjectRUrl"] = subSiteAll.ServerRelativeUrl;
-                            dr["ProjectUrl"] = subSiteAll.Url;
+                            dr["ProjectTitle"] = projectWeb.Title;
+                            dr["ProjectRUrl"] = projectWeb.ServerRelativeUrl;
+                            dr["ProjectUrl"] = projectWeb.Url;
                             dtProjectDetail.Rows.Add(dr);
                         }
-                        subSiteAll.Dispose();
+                        projectWeb.Dispose();
                     }
                     site.Dispose();
                 }
