@@ -35,7 +35,6 @@ namespace SiteProjects.Project_Users
         protected ImageButton imbSubmit;
         protected ImageButton imbBack;
 
-        Dictionary<string, string> dictionary = new Dictionary<string, string>();
         string[] arryUrlCurrent;
         string urlCurrent = string.Empty;
         string projectUrl = string.Empty;
@@ -72,26 +71,25 @@ namespace SiteProjects.Project_Users
         }
         protected void gvShowProjectUsers_RowDataBound(object sender, GridViewRowEventArgs e)
         {
-            HyperLink tmpHlkProjectName;
-            Label tmpLblProjectName, tmpAccountName;
+            HyperLink tmpHlkProjectUser;
+            Label tmpLblProjectUser, tmpLblAccountName;
             string fullName = string.Empty;
-            string accountNmae = string.Empty;
+            string accountName = string.Empty;
             string profileURL = string.Empty;
             if (e.Row.RowType == DataControlRowType.DataRow)
             {
-                tmpLblProjectName = (Label)e.Row.Cells[0].FindControl("lblProjectUser");
-                tmpAccountName = (Label)e.Row.Cells[0].FindControl("lblProfileAccountName");
-                tmpHlkProjectName = (HyperLink)e.Row.Cells[1].FindControl("hlkProjectUser");
-                tmpHlkProjectName.Text = tmpLblProjectName.Text;
-                fullName = tmpLblProjectName.Text.ToString();
-                accountNmae = tmpAccountName.Text.ToString();
-                profileURL = CreateProfileURL(accountNmae);
-                tmpHlkProjectName.NavigateUrl = profileURL;
+                tmpLblProjectUser = (Label)e.Row.Cells[0].FindControl("lblProjectUser");
+                tmpLblAccountName = (Label)e.Row.Cells[0].FindControl("lblProfileAccountName");
+                tmpHlkProjectUser = (HyperLink)e.Row.Cells[1].FindControl("hlkProjectUser");
+                tmpHlkProjectUser.Text = tmpLblProjectUser.Text;
+                fullName = tmpLblProjectUser.Text;
+                accountName = tmpLblAccountName.Text;
+                profileURL = CreateProfileURL(accountName);
+                tmpHlkProjectUser.NavigateUrl = profileURL;
             }
         }
         protected void GetProjectUsers()
         {
-            SPSecurity.CodeToRunElevated loCode = null;
             dtUsers = new DataTable();
             dtUniqueUser = new DataTable();
             dtUniqueUser.Columns.Add("User Name", typeof(string));
@@ -107,11 +105,11 @@ namespace SiteProjects.Project_Users
                 StringBuilder builder = new StringBuilder();
                 for (int i = 3; i < arryUrlCurrent.Length; i++)
                 {
-                    builder.Append("/" + arryUrlCurrent[i].ToString());
+                    builder.Append("/" + arryUrlCurrent[i]);
                 }
                 projectUrl = builder.ToString().Substring(1, builder.Length - 1);
                 projectName = arryUrlCurrent[4];
-                if (loCode == null) loCode = delegate
+                SPSecurity.RunWithElevatedPrivileges(delegate
                 {
                     using (SPSite siteCollection = new SPSite(oWeb.Site.Url))
                     {
@@ -130,8 +128,7 @@ namespace SiteProjects.Project_Users
                             }
                         }
                     }
-                };
-                SPSecurity.RunWithElevatedPrivileges(loCode);
+                });
 
                 var distinctRows = (from DataRow dRow in dtUsers.AsEnumerable()
                                     select dRow).Distinct(DataRowComparer.Default);
@@ -178,7 +175,7 @@ namespace SiteProjects.Project_Users
         protected void imbSubmit_Click(object sender, ImageClickEventArgs e)
         {
             string[] arrgroupName = null;
-            string[] pickerLogin = new string[myPeoplePicker.ResolvedEntities.Count];
+            string[] pickerLogin = null;
             string userGroupValue = string.Empty;
             string userGroupName = string.Empty;
 
@@ -194,11 +191,11 @@ namespace SiteProjects.Project_Users
 
             if (chkIsMail.Checked)
             {
-                SendWelcomEmail(userGroupValue, userGroupName, pickerLogin);
+                SendWelcomeEmail(userGroupValue, userGroupName, pickerLogin);
             }
             ClearAfterAddUser();
         }
-        protected bool SendWelcomEmail(string groupName, string groupPermission, string[] pickerUser)
+        protected bool SendWelcomeEmail(string groupName, string groupPermission, string[] pickerUser)
         {
 
             string urlCurrentUserProfile = CreateProfileURL(currentUserLogin);
@@ -262,7 +259,7 @@ namespace SiteProjects.Project_Users
             }
             catch (Exception exp)
             {
-                lblMessage.Text = exp.Message.ToString();
+                lblMessage.Text = exp.Message;
             }
         }
         protected string[] GetPickerUserLogin()
@@ -273,15 +270,12 @@ namespace SiteProjects.Project_Users
             {
                 for (counter = 0; counter < myPeoplePicker.ResolvedEntities.Count; counter++)
                 {
-                    string pickerLoginName = string.Empty;
-                    PickerEntity one = (PickerEntity)(myPeoplePicker.ResolvedEntities[counter]);
-                    SPUserInfo pickerLogin = new SPUserInfo();
-                    pickerLogin.LoginName = one.Key;
-                    pickerLoginName = pickerLogin.LoginName;
-                    if (pickerLoginName.ToString().Contains("f|sqlmember|"))
+                    PickerEntity entity = (PickerEntity)myPeoplePicker.ResolvedEntities[counter];
+                    string pickerLoginName = entity.Key;
+                    if (pickerLoginName.Contains("f|sqlmember|"))
                     {
-                        string tmpLoginName = pickerLoginName.ToString().Substring(pickerLogin.LoginName.ToString().LastIndexOf('|'));
-                        pickerLoginName = tmpLoginName.Trim(new Char[] { '|' }).Trim().ToString();
+                        string tmpLoginName = pickerLoginName.Substring(pickerLoginName.LastIndexOf('|'));
+                        pickerLoginName = tmpLoginName.Trim(new Char[] { '|' }).Trim();
 
                         pickerUserLoginName[counter] = pickerLoginName;
                     }
@@ -369,11 +363,11 @@ namespace SiteProjects.Project_Users
                     if (loginName.Contains("i:0#.w|") || loginName.Contains("0#.w|"))
                     {
                         tmpAccountName = loginName.Substring(loginName.LastIndexOf('|'));
-                        tmpAccountName = tmpAccountName.Trim(new Char[] { '|' }).Trim().ToString();
+                        tmpAccountName = tmpAccountName.Trim(new Char[] { '|' }).Trim();
                     }
                     else
                     {
-                        tmpAccountName = loginName.ToString();
+                        tmpAccountName = loginName;
                     }
 
                     arrgroupLDAPName = tmpAccountName.Split('\\');
@@ -395,7 +389,7 @@ namespace SiteProjects.Project_Users
             }
             catch (Exception ex)
             {
-                lblMessage.Text = ex.Message.ToString();
+                lblMessage.Text = ex.Message;
             }
             return emailTo;
         }
@@ -403,27 +397,25 @@ namespace SiteProjects.Project_Users
         {
             string[] tmpLDAPName;
             string domain = string.Empty;
-            string tmpaccountName = string.Empty;
-            tmpaccountName = tmpaccountName + projectName.ToString() + " Owners";
-            string accountNmae = oWeb.CurrentUser.LoginName;
+            string ownerGroupName = projectName + " Owners";
+            string accountName = oWeb.CurrentUser.LoginName;
             currentUserName= oWeb.CurrentUser.Name;
-            string testValue = oWeb.CurrentUser.ToString();
-            if (accountNmae.Contains("i:0#.w|"))
+            if (accountName.Contains("i:0#.w|"))
             {
-                string tmpaccountNmae = accountNmae.Substring(accountNmae.LastIndexOf('|'));
-                tmpaccountNmae = tmpaccountNmae.Trim(new Char[] { '|' }).Trim().ToString();
-                tmpLDAPName = tmpaccountNmae.Split('\\');
+                string tmpAccountName = accountName.Substring(accountName.LastIndexOf('|'));
+                tmpAccountName = tmpAccountName.Trim(new Char[] { '|' }).Trim();
+                tmpLDAPName = tmpAccountName.Split('\\');
                 domain = tmpLDAPName[0];
-                accountNmae = tmpLDAPName[1];
+                accountName = tmpLDAPName[1];
             }
             else
             {
-                tmpLDAPName = accountNmae.Split('\\');
+                tmpLDAPName = accountName.Split('\\');
                 domain = tmpLDAPName[0];
-                accountNmae = tmpLDAPName[tmpLDAPName.Length - 1];
+                accountName = tmpLDAPName[tmpLDAPName.Length - 1];
             }
 
-            SPGroup oGroupOwner = oWeb.Groups[tmpaccountName];
+            SPGroup oGroupOwner = oWeb.Groups[ownerGroupName];
             isOwner = oGroupOwner.ContainsCurrentUser;
             return isOwner;
         }
@@ -463,7 +455,7 @@ namespace SiteProjects.Project_Users
                 currentUserLogin = currentUser.LoginName;
                 currentUserName=currentUser.Name;
             }
-            catch (Exception ex)
+            catch
             {
 
             }
