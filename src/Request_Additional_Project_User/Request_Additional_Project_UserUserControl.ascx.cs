@@ -66,58 +66,56 @@ namespace SiteProjects.Request_Additional_Project_User
                     int status = 0;
                     string sUrl = string.Empty;
                     string UserLogin = string.Empty;
-                    string fName = string.Empty;
-                    string lName = string.Empty;
+                    string fullName = string.Empty;
+                    string firstName = string.Empty;
                     string[] arrTo = null;
                     SPSite thisSite = Microsoft.SharePoint.SPContext.Current.Site;
 
                     // A missing RicAdmin setting throws here and the message reaches lblmessage
                     // through the catch below.
-                    string[] psRICAdminsMail = new string[] { ConfigurationManager.AppSettings["RicAdmin"].ToString() };
-                    arrTo = psRICAdminsMail;
+                    arrTo = new string[] { ConfigurationManager.AppSettings["RicAdmin"].ToString() };
                     sUrl = thisSite.Url;
 
-                    string[] arrMember = sUrl.Split('/');
-                    if (arrMember.Length >= 5)
+                    string[] urlParts = sUrl.Split('/');
+                    if (urlParts.Length >= 5)
                     {
-                        SPWeb TopWeb = Microsoft.SharePoint.SPContext.Current.Web;
-                        UserLogin = TopWeb.CurrentUser.LoginName.ToString();
-                        fName = txtusername.Text.Trim();
-                        // Despite the names, lName holds the text before the first space, the
-                        // first word of the name; an entry with no space, or starting with a
-                        // space, is kept whole.
-                        if (fName.IndexOf(" ") > 0)
-                            lName = fName.Substring(0, fName.IndexOf(" "));
+                        SPWeb currentWeb = Microsoft.SharePoint.SPContext.Current.Web;
+                        UserLogin = currentWeb.CurrentUser.LoginName;
+                        fullName = txtusername.Text.Trim();
+                        // firstName holds the text before the first space; an entry with no
+                        // space, or starting with a space, is kept whole.
+                        if (fullName.IndexOf(" ") > 0)
+                            firstName = fullName.Substring(0, fullName.IndexOf(" "));
                         else
-                            lName = fName;
+                            firstName = fullName;
 
                         string CategoryOfNewUser = FindNewUserType();
 
                         // Forms logins contain "f|sqlmember|"; only the part after the last '|' is
                         // kept so the admin lookup gets the bare user name, e.g.
                         // "i:0#.f|sqlmember|jdoe" becomes "jdoe".
-                        if (UserLogin.ToString().Contains("f|sqlmember|"))
+                        if (UserLogin.Contains("f|sqlmember|"))
                         {
-                            string getUserLogin = UserLogin.ToString().Substring(UserLogin.ToString().LastIndexOf('|'));
-                            UserLogin = getUserLogin.Trim('|').Trim().ToString();
+                            string getUserLogin = UserLogin.Substring(UserLogin.LastIndexOf('|'));
+                            UserLogin = getUserLogin.Trim('|').Trim();
                         }
                         else
                         {
-                            UserLogin = TopWeb.CurrentUser.LoginName.ToString();
+                            UserLogin = currentWeb.CurrentUser.LoginName;
                         }
                         // Managed path and project name, e.g. "sites/proj", identify the project
                         // for the admin check.
-                        string sTopWebUrl = arrMember[3].ToString() + "/" + arrMember[4].ToString();
-                        SiteProjectsUtility ssUtility = new SiteProjectsUtility();
+                        string sTopWebUrl = urlParts[3] + "/" + urlParts[4];
+                        SiteProjectsUtility siteProjectsUtility = new SiteProjectsUtility();
                         // A positive status means the caller administers this project; zero or
                         // less blocks the request.
-                        status = ssUtility.GetSiteAdminStatus(UserLogin, sTopWebUrl);
+                        status = siteProjectsUtility.GetSiteAdminStatus(UserLogin, sTopWebUrl);
                         if (status > 0)
                         {
-                            string projectUrl = "http://" + arrMember[2].ToString() + "/" + arrMember[3].ToString() + "/" + arrMember[4].ToString();
+                            string projectUrl = "http://" + urlParts[2] + "/" + urlParts[3] + "/" + urlParts[4];
                             string sFilePath = Server.MapPath("~/_layouts/RequestToAddUser/AddUserRequestMailFormat.htm");
 
-                            NewUserMailSent(arrTo, sFilePath, projectUrl, lName, UserLogin, CategoryOfNewUser, arrMember[4].ToString());
+                            NewUserMailSent(arrTo, sFilePath, projectUrl, firstName, UserLogin, CategoryOfNewUser, urlParts[4]);
                         }
                         else
                         {
@@ -156,19 +154,19 @@ namespace SiteProjects.Request_Additional_Project_User
                 sBody = sBody.Replace("@@@@User", SPHttpUtility.HtmlEncode(txtusername.Text.Trim()));
                 sBody = sBody.Replace("@@@@Email", SPHttpUtility.HtmlEncode(txtEmail.Text.Trim()));
                 sBody = sBody.Replace("@@@@AddUserCategory", userCategory.Trim());
-                sBody = sBody.Replace("@@@@ProjectName", projectName.ToString());
-                sBody = sBody.Replace("@@@@Projecturl", projectUrl.ToString());
-                sBody = sBody.Replace("@@@@ProjectOwner", currentUser.ToString());
-                sBody = sBody.Replace("@@@@FirstName", SPHttpUtility.HtmlEncode(firstName.ToString().Trim()));
+                sBody = sBody.Replace("@@@@ProjectName", projectName);
+                sBody = sBody.Replace("@@@@Projecturl", projectUrl);
+                sBody = sBody.Replace("@@@@ProjectOwner", currentUser);
+                sBody = sBody.Replace("@@@@FirstName", SPHttpUtility.HtmlEncode(firstName.Trim()));
 
             }
 
-            string subject = "New User Added to: " + projectName.ToString();
+            string subject = "New User Added to: " + projectName;
 
             Email mail = new Email();
 
 
-            if (mail.SendMail(arrMail, string.Empty, string.Empty, subject, sBody) == true)
+            if (mail.SendMail(arrMail, string.Empty, string.Empty, subject, sBody))
             {
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
                 sb.Append("<script language='javascript'>");
@@ -200,54 +198,53 @@ namespace SiteProjects.Request_Additional_Project_User
                 sb.Append("<script language='javascript'>");
                 // Called before the count check; with nothing resolved it returns the prompt text,
                 // which is then not used.
-                string newUserPCAdd = GetPickerUserLogin();
+                string pickerUserRows = GetPickerUserLogin();
                 if (myPeoplePicker.ResolvedEntities.Count > 0)
                 {
                     int status = 0;
                     string sUrl = string.Empty;
                     string UserLogin = string.Empty;
-                    string fName = string.Empty;
-                    string lName = string.Empty;
+                    string fullName = string.Empty;
+                    string firstName = string.Empty;
                     string bodyNewUser = string.Empty;
                     string[] arrTo = null;
 
                     SPSite thisSite = Microsoft.SharePoint.SPContext.Current.Site;
 
-                    string[] psRICAdminsMail = new string[] { ConfigurationManager.AppSettings["RicAdmin"].ToString() };
-                    arrTo = psRICAdminsMail;
+                    arrTo = new string[] { ConfigurationManager.AppSettings["RicAdmin"].ToString() };
 
                     sUrl = thisSite.Url;
-                    string[] arrMember = sUrl.Split('/');
-                    if (arrMember.Length >= 5)
+                    string[] urlParts = sUrl.Split('/');
+                    if (urlParts.Length >= 5)
                     {
-                        SPWeb TopWeb = Microsoft.SharePoint.SPContext.Current.Web;
-                        UserLogin = TopWeb.CurrentUser.LoginName.ToString();
+                        SPWeb currentWeb = Microsoft.SharePoint.SPContext.Current.Web;
+                        UserLogin = currentWeb.CurrentUser.LoginName;
                         // The new-user name box is read here too, so the FirstName placeholder
                         // gets whatever is in that box.
-                        fName = txtusername.Text.Trim();
-                        if (fName.IndexOf(" ") > 0)
-                            lName = fName.Substring(0, fName.IndexOf(" "));
+                        fullName = txtusername.Text.Trim();
+                        if (fullName.IndexOf(" ") > 0)
+                            firstName = fullName.Substring(0, fullName.IndexOf(" "));
                         else
-                            lName = fName;
+                            firstName = fullName;
 
                         string CategoryOfNewUser = FindRicUserType();
 
-                        if (UserLogin.ToString().Contains("f|sqlmember|"))
+                        if (UserLogin.Contains("f|sqlmember|"))
                         {
-                            string getUserLogin = UserLogin.ToString().Substring(UserLogin.ToString().LastIndexOf('|'));
-                            UserLogin = getUserLogin.Trim('|').Trim().ToString();
+                            string getUserLogin = UserLogin.Substring(UserLogin.LastIndexOf('|'));
+                            UserLogin = getUserLogin.Trim('|').Trim();
                         }
                         else
                         {
-                            UserLogin = TopWeb.CurrentUser.LoginName.ToString();
+                            UserLogin = currentWeb.CurrentUser.LoginName;
                         }
-                        string sTopWebUrl = arrMember[3].ToString() + "/" + arrMember[4].ToString();
-                        SiteProjectsUtility ssUtility = new SiteProjectsUtility();
-                        status = ssUtility.GetSiteAdminStatus(UserLogin, sTopWebUrl);
+                        string sTopWebUrl = urlParts[3] + "/" + urlParts[4];
+                        SiteProjectsUtility siteProjectsUtility = new SiteProjectsUtility();
+                        status = siteProjectsUtility.GetSiteAdminStatus(UserLogin, sTopWebUrl);
 
                         if (status > 0)
                         {
-                            string hyperLinkProjectUrl = "http://" + arrMember[2].ToString() + "/" + arrMember[3].ToString() + "/" + arrMember[4].ToString();
+                            string hyperLinkProjectUrl = "http://" + urlParts[2] + "/" + urlParts[3] + "/" + urlParts[4];
                             string sFilePath = Server.MapPath("~/_layouts/RequestToAddUser/AddUserOfRicMail.htm");
 
                             if (File.Exists(sFilePath))
@@ -258,18 +255,18 @@ namespace SiteProjects.Request_Additional_Project_User
 
                                 // Already HTML built and encoded by GetPickerUserLogin, so it is
                                 // inserted as is.
-                                bodyNewUser = bodyNewUser.Replace("@@@@Email", newUserPCAdd);
+                                bodyNewUser = bodyNewUser.Replace("@@@@Email", pickerUserRows);
                                 bodyNewUser = bodyNewUser.Replace("@@@@AddUserCategory", CategoryOfNewUser.Trim());
-                                bodyNewUser = bodyNewUser.Replace("@@@@ProjectName", arrMember[4].ToString());
-                                bodyNewUser = bodyNewUser.Replace("@@@@Projecturl", hyperLinkProjectUrl.ToString());
-                                bodyNewUser = bodyNewUser.Replace("@@@@ProjectOwner", UserLogin.ToString());
-                                bodyNewUser = bodyNewUser.Replace("@@@@FirstName", SPHttpUtility.HtmlEncode(lName.ToString().Trim()));
+                                bodyNewUser = bodyNewUser.Replace("@@@@ProjectName", urlParts[4]);
+                                bodyNewUser = bodyNewUser.Replace("@@@@Projecturl", hyperLinkProjectUrl);
+                                bodyNewUser = bodyNewUser.Replace("@@@@ProjectOwner", UserLogin);
+                                bodyNewUser = bodyNewUser.Replace("@@@@FirstName", SPHttpUtility.HtmlEncode(firstName.Trim()));
                             }
 
-                            string subject = "New User Added to: " + arrMember[4].ToString();
+                            string subject = "New User Added to: " + urlParts[4];
 
                             Email mail = new Email();
-                            if (mail.SendMail(arrTo, string.Empty, string.Empty, subject, bodyNewUser) == true)
+                            if (mail.SendMail(arrTo, string.Empty, string.Empty, subject, bodyNewUser))
                             {
                                 sb.Append("alert('Your request has been successfully sent.');");
                             }
@@ -324,7 +321,7 @@ namespace SiteProjects.Request_Additional_Project_User
         {
             string UserType;
 
-            if (rdoCollaborator.Checked == true)
+            if (rdoCollaborator.Checked)
             {
                 UserType = "Collaborator";
                 return UserType;
@@ -339,7 +336,7 @@ namespace SiteProjects.Request_Additional_Project_User
         public string FindRicUserType()
         {
             string UserType;
-            if (rdoCollaboratorRic.Checked == true)
+            if (rdoCollaboratorRic.Checked)
             {
                 UserType = "Collaborator";
                 return UserType;
@@ -365,18 +362,16 @@ namespace SiteProjects.Request_Additional_Project_User
                 for (i = 0; i < myPeoplePicker.ResolvedEntities.Count; i++)
                 {
                     string userName = string.Empty;
-                    PickerEntity ue = (PickerEntity)myPeoplePicker.ResolvedEntities[i];
-                    SPUserInfo objInfo = new SPUserInfo();
-                    objInfo.LoginName = ue.Key;
-                    userName = objInfo.LoginName;
-                    if (userName.ToString().Contains("f|sqlmember|"))
+                    PickerEntity entity = (PickerEntity)myPeoplePicker.ResolvedEntities[i];
+                    userName = entity.Key;
+                    if (userName.Contains("f|sqlmember|"))
                     {
-                        string getUserLogin = userName.ToString().Substring(objInfo.LoginName.ToString().LastIndexOf('|'));
-                        userName = getUserLogin.Trim('|').Trim().ToString();
+                        string getUserLogin = userName.Substring(userName.LastIndexOf('|'));
+                        userName = getUserLogin.Trim('|').Trim();
                     }
                     else
                     {
-                        userName = ue.Key;
+                        userName = entity.Key;
                     }
                     s = s + "<tr><td class=\"style1\"></td>";
                     s = s + "<td class=\"style2\">" + SPHttpUtility.HtmlEncode(userName) + "</td></tr>";
@@ -385,7 +380,7 @@ namespace SiteProjects.Request_Additional_Project_User
                 sPickerUser = "<tr><td class=\"style1\">Requested users of RIC:</td>" + s + "</tr>";
                 return sPickerUser;
             }
-            return sPickerUser = "Please select at least one user from people picker";
+            return "Please select at least one user from people picker";
         }
 
         protected void imbBack_Click(object sender, ImageClickEventArgs e)

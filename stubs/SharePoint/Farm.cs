@@ -117,11 +117,6 @@ namespace Microsoft.SharePoint
         public override string ToString() { return LoginName; }
     }
 
-    public class SPUserInfo
-    {
-        public string LoginName { get; set; }
-    }
-
     public class SPUserCollection : IEnumerable
     {
         internal readonly List<SPUser> Items = new List<SPUser>();
