@@ -60,16 +60,15 @@ namespace SiteProjects.Request_Project
                 To = new string[] { admin };
 
                 Microsoft.SharePoint.SPWeb web = Microsoft.SharePoint.SPContext.Current.Web;
-                string currentUser=string.Empty;
-                currentUser = web.CurrentUser.LoginName.ToString();
-                if (currentUser.ToString().Contains("f|sqlmember|") || currentUser.ToString().Contains("i:0#.w|"))
+                string currentUser = web.CurrentUser.LoginName;
+                if (currentUser.Contains("f|sqlmember|") || currentUser.Contains("i:0#.w|"))
                 {
-                    currentUser = currentUser.ToString().Substring(currentUser.ToString().LastIndexOf('|'));
-                    currentUser = currentUser.Trim(new char[] { '|' }).Trim().ToString();
+                    currentUser = currentUser.Substring(currentUser.LastIndexOf('|'));
+                    currentUser = currentUser.Trim(new char[] { '|' }).Trim();
                 }
                 else
                 {
-                    currentUser = web.CurrentUser.LoginName.ToString();
+                    currentUser = web.CurrentUser.LoginName;
                 }
 
 
@@ -82,20 +81,20 @@ namespace SiteProjects.Request_Project
                 if (System.IO.File.Exists(mailBodyFilePath))
                 {
                     projectRequestUrl = Request.Url.ToString();
-                    fromName = web.CurrentUser.Name.ToString();
+                    fromName = web.CurrentUser.Name;
 
                     System.IO.StreamReader reader = new System.IO.StreamReader(mailBodyFilePath);
                     strMailBody = reader.ReadToEnd();
                     reader.Dispose();
                     // Each entry is HTML-encoded before it replaces its placeholder, so user text
                     // cannot add markup to the mail body.
-                    strMailBody = strMailBody.Replace("@@@@projectName", HttpUtility.HtmlEncode(txtProjectName.Text.ToString().Trim()));
-                    strMailBody = strMailBody.Replace("@@@@description", HttpUtility.HtmlEncode(txtDescription.Text.ToString().Trim()));
-                    strMailBody = strMailBody.Replace("@@@@url", HttpUtility.HtmlEncode(projectRequestUrl.ToString().Trim()));
-                    strMailBody = strMailBody.Replace("@@@@userId", HttpUtility.HtmlEncode(currentUser.ToString().Trim()));
-                    strMailBody = strMailBody.Replace("@@@@firstName", HttpUtility.HtmlEncode(fromName.ToString().Trim()));
+                    strMailBody = strMailBody.Replace("@@@@projectName", HttpUtility.HtmlEncode(txtProjectName.Text.Trim()));
+                    strMailBody = strMailBody.Replace("@@@@description", HttpUtility.HtmlEncode(txtDescription.Text.Trim()));
+                    strMailBody = strMailBody.Replace("@@@@url", HttpUtility.HtmlEncode(projectRequestUrl.Trim()));
+                    strMailBody = strMailBody.Replace("@@@@userId", HttpUtility.HtmlEncode(currentUser.Trim()));
+                    strMailBody = strMailBody.Replace("@@@@firstName", HttpUtility.HtmlEncode(fromName.Trim()));
                 }
-                emailSubject = "Creation of New Contoso Project: " + txtProjectName.Text.ToString().Trim();
+                emailSubject = "Creation of New Contoso Project: " + txtProjectName.Text.Trim();
                 Email objEmail = new Email();
                 // The empty strings are passed for the copy fields; the form is only cleared when
                 // SendMail reports success.
