@@ -88,9 +88,7 @@ namespace SiteProjects.Classes
             {
                 oWeb.AllowUnsafeUpdates = true;
                 SPList oList = oWeb.Lists["Calendar"];
-                SPListItem oListItem = null;
-
-                oListItem = oList.Items.Add();
+                SPListItem oListItem = oList.Items.Add();
                 oListItem["Location"] = location;
                 oListItem["Start Time"] = start;
                 oListItem["End Time"] = end;

@@ -5,14 +5,11 @@ using ICSharpCode.SharpZipLib.Zip;
 namespace SiteProjects.Classes
 {
     /// <summary>
-    /// This class is for Zip File Builder.
+    /// Writes a zip archive to a caller's stream at compression level 9; call Finish before the
+    /// stream is read.
     /// </summary>
     public class ZipFileBuilder : IDisposable
     {
-        /// <summary>
-        /// Writes a zip archive to a caller's stream at compression level 9; call Finish before the
-        /// stream is read.
-        /// </summary>
         private bool disposed = false;
         protected ZipOutputStream ZipStream
         {
